@@ -109,7 +109,7 @@ public static class Program {
     }
 
     /// <summary>Carries out one typed command; false when it is unknown.</summary>
-    public static bool Execute(string[] words) {
+    static bool Execute(string[] words) {
         if (words.Length == 0) return false;
         Gameplay_Script_Handler h = Gameplay_Script_Handler.gsh;
         if (words[0] == "back") {
@@ -154,7 +154,7 @@ public static class Program {
 
     /// <summary>One line: the handler's active objects, the objective and counter texts, the time
     /// scale, the player's ammo and the unlocked level.</summary>
-    public static string Status() {
+    static string Status() {
         Gameplay_Script_Handler h = Gameplay_Script_Handler.gsh;
         var active = typeof(Gameplay_Script_Handler).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .SelectMany(f => f.GetValue(h) is GameObject[] many ? many : new[] { f.GetValue(h) as GameObject })

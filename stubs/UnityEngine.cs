@@ -119,7 +119,7 @@ namespace UnityEngine {
     public static class Engine {
         public const float frameTime = 0.02f;
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static bool loaded;
+        static bool loaded;
         static int frameCount;
 
         public static void Run(float seconds) {
