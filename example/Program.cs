@@ -121,23 +121,17 @@ public static class Program {
             Engine.Run(seconds);
             return true;
         }
-        int[] numbers = words.Skip(1).Select(w => int.TryParse(w, out int n) ? n : int.MinValue).ToArray();
+        string[] arguments = words.Skip(1).ToArray();
         MethodInfo method = typeof(Gameplay_Script_Handler).GetMethods().FirstOrDefault(m => m.Name == words[0]
             && m.DeclaringType == typeof(Gameplay_Script_Handler)
-            && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(numbers.Select(_ => typeof(int))));
+            && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(arguments.Select(_ => typeof(int))));
         FieldInfo testSwitch = typeof(Gameplay_Script_Handler).GetField(words[0]);
-        if (method != null && !numbers.Contains(int.MinValue)) {
-            // A button press, delivered in a frame as Unity's UI does: an exception is logged and
-            // play goes on.
+        if (method != null && arguments.All(a => int.TryParse(a, out _))) {
+            // A button press, delivered in a frame as Unity's UI does.
             Engine.Frame(() => {
-                try {
-                    object result = method.Invoke(h, numbers.Cast<object>().ToArray());
-                    if (result is IEnumerator routine) h.StartCoroutine(routine);
-                    else if (result != null) Console.WriteLine(result);
-                }
-                catch (TargetInvocationException e) {
-                    Debug.Log(e.InnerException);
-                }
+                object result = method.Invoke(h, arguments.Select(a => (object)int.Parse(a)).ToArray());
+                if (result is IEnumerator routine) h.StartCoroutine(routine);
+                else if (result != null) Console.WriteLine(result);
             });
         }
         else if (testSwitch?.FieldType == typeof(bool) && words.Length == 1) {

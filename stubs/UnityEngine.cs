@@ -127,7 +127,8 @@ namespace UnityEngine {
         }
 
         /// <summary>One frame: Start where due, then the host's update (such as a button press),
-        /// coroutines, LateUpdate, and at the end a scene load that was asked for.</summary>
+        /// coroutines, LateUpdate, and at the end a scene load that was asked for. An exception in
+        /// any of them is logged and the loop goes on, as in Unity.</summary>
         public static void Frame(Action update = null) {
             frameCount++;
             Time.time += frameTime * Time.timeScale;
@@ -135,7 +136,7 @@ namespace UnityEngine {
                 b.started = true;
                 Send(b, "Start");
             }
-            update?.Invoke();
+            if (update != null) Guard(update);
             foreach (MonoBehaviour m in Behaviours().OfType<MonoBehaviour>()) {
                 var due = m.routines.Where(r => r.frame < frameCount && r.resumeAt <= Time.time).ToList();
                 m.routines.RemoveAll(due.Contains);
@@ -177,16 +178,19 @@ namespace UnityEngine {
 
         internal static void Step(MonoBehaviour owner, IEnumerator routine) {
             bool running = false;
-            try { running = routine.MoveNext(); }
-            catch (Exception e) { Debug.Log(e); }
+            Guard(() => running = routine.MoveNext());
             if (running) owner.routines.Add((routine, routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : Time.time, frameCount));
         }
 
-        // Messages are found by name, private or public; an exception is logged and the loop goes on.
+        // Messages are found by name, private or public.
         static void Send(Behaviour b, string message) {
             MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            try { method?.Invoke(b, null); }
-            catch (TargetInvocationException e) { Debug.Log(e.InnerException); }
+            Guard(() => method?.Invoke(b, null));
+        }
+
+        static void Guard(Action action) {
+            try { action(); }
+            catch (Exception e) { Debug.Log(e is TargetInvocationException call ? call.InnerException : e); }
         }
 
         static List<Behaviour> Behaviours() => objects.SelectMany(o => o.components).OfType<Behaviour>().ToList();
