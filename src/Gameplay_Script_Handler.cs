@@ -326,6 +326,11 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
     {
         StoreDialog.SetActive(false);
         Time.timeScale = 1;
+        if (SoundManager_Script._instance != null)
+        {
+            SoundManager_Script._instance.gp_Sound_Resume();
+        }
+        show_all_game_play_buttons();
     }
 
 

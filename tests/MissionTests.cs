@@ -237,7 +237,7 @@ public class MissionTests {
     }
 
     [Fact]
-    public void Store_FreezesTimeWhileOpen() {
+    public void Store_FreezesTimeWhileOpenAndClosingBringsPlayBack() {
         var h = Open(2);
         h.StoreOpened();
         Assert.True(h.StoreDialog.activeSelf);
@@ -245,6 +245,8 @@ public class MissionTests {
         h.CloseStore();
         Assert.False(h.StoreDialog.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+        Assert.True(h.gp_1.activeSelf);
+        Assert.Equal(1, Count("Sound: resume gpSound"));
     }
 
     [Fact]
