@@ -30,6 +30,7 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
     public GameObject loadingScreenObject;
     [Header("### Level Paused Dialoug ###")]
     public GameObject pause_dailoug;
+    IEnumerator pauseTimer;
     [Header("### Level Failed Dialoug ###")]
     public GameObject level_fail;
     [Header("### Level Complete Dialoug ###")]
@@ -514,7 +515,7 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
         hide_all_game_play_buttons();
         // The pause dialog appears at once. Time is frozen only after 1.2 scaled seconds, then the
         // pause interstitial is requested.
-        StartCoroutine(delayedTimeScaler_Pause());
+        StartCoroutine(pauseTimer = delayedTimeScaler_Pause());
         pause_dailoug.SetActive(true);
 
     }
@@ -583,8 +584,7 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
 
     IEnumerator delayedTimeScaler_Pause () {
         yield return new WaitForSeconds(1.2f);
-        // Runs 1.2 seconds after pause. Resuming within that window is undone here, because time
-        // is frozen anyway and an ad is shown.
+        // Runs 1.2 seconds after pause, unless resume_game_play stopped it first.
         Time.timeScale = 0.0000001f;
 
         Debug.Log("Interstitial Call Sent Now Show Ad = Pause Interstitial");
@@ -599,6 +599,7 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
             SoundManager_Script._instance.gp_Sound_Resume();
         }
 
+        StopCoroutine(pauseTimer);
         show_all_game_play_buttons();
         Time.timeScale = 1f;
         pause_dailoug.SetActive(false);

@@ -108,6 +108,7 @@ namespace UnityEngine {
 
         // Runs the routine to its first yield at once, as Unity does.
         public void StartCoroutine(IEnumerator routine) => Engine.Step(this, routine);
+        public void StopCoroutine(IEnumerator routine) => routines.RemoveAll(r => r.routine == routine);
     }
 
     public class WaitForSeconds {

@@ -214,6 +214,14 @@ public class MissionTests {
         Assert.True(h.gp_1.activeSelf);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(1, Count("Sound: resume gpSound"));
+
+        // A resume before the 1.2 seconds are up keeps time running and asks for no ad.
+        h.pause_game_play();
+        Engine.Run(0.5f);
+        h.resume_game_play();
+        Engine.Run(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(1, Count("showAd(3)"));
     }
 
     [Fact]
