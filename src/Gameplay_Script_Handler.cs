@@ -356,8 +356,8 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
     void initializeObjective_Text() {
         objectives.text = totalLevels[selectedLevel_Prefs].GetComponent<LevelViewModel_Handler>().objectiveText;
         objective_dailoug.SetActive(true);
-        // Only the primary path sets this flag. No shown code clears it, so after the first
-        // objective dialog every later OK press also hides the gameplay buttons for 2 seconds.
+        // Only the primary path sets this flag, and its OK press clears it, so only that press
+        // hides the gameplay buttons for 2 seconds.
         showingPrimaryObjectives = true;
     }
     void initializeObjective_Text(int temp) {
@@ -473,6 +473,7 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
 
 
         if (showingPrimaryObjectives) {
+            showingPrimaryObjectives = false;
             StartCoroutine(disable_game_play_buttons_on_start(2f));
         }
        
