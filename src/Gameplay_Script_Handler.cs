@@ -360,9 +360,9 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
         // hides the gameplay buttons for 2 seconds.
         showingPrimaryObjectives = true;
     }
-    void initializeObjective_Text(int temp) {
-        // temp indexes the level's secObjective list, and both shown callers pass 0.
-        objectives.text = totalLevels[selectedLevel_Prefs].GetComponent<LevelViewModel_Handler>().secObjective[temp];
+    void initializeObjective_Text(int objectiveIndex) {
+        // objectiveIndex indexes the level's secObjective list, and both shown callers pass 0.
+        objectives.text = totalLevels[selectedLevel_Prefs].GetComponent<LevelViewModel_Handler>().secObjective[objectiveIndex];
         objective_dailoug.SetActive(true);
     }
 
@@ -373,8 +373,8 @@ public class Gameplay_Script_Handler : MonoBehaviour,IGSSInAppPurchases {
         initializeObjective_Text();
     }
 
-    public void showSecondaryObjectives(int temp) {
-        initializeObjective_Text(temp);
+    public void showSecondaryObjectives(int objectiveIndex) {
+        initializeObjective_Text(objectiveIndex);
     }
 
 
